@@ -243,7 +243,7 @@ public partial class Game : MonoBehaviour
             {
                 for (var z = 0; z < 32; ++z)
                 {
-                    m_map[x, y, z] = new MapCell(0, 0L);
+                    m_map[x, y, z] = new MapCell(0, 0);
                 }
             }
         }

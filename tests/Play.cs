@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 public sealed class Play : IDisposable
 {
-	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
 	public readonly string dir;
 	public Host host;
 	public string printed;
@@ -34,6 +34,13 @@ public sealed class Play : IDisposable
 	public T Get<T>(string field) { return (T) typeof(Game).GetField(field, Any).GetValue(Scenes.game); }
 	public void Set(string field, object value) { typeof(Game).GetField(field, Any).SetValue(Scenes.game, value); }
 	public object Call(string method, params object[] args) { return typeof(Game).GetMethod(method, Any).Invoke(Scenes.game, args); }
+
+	/// <summary>The message line that the frames printed.</summary>
+	public static string Said(string printed)
+	{
+		var at = printed.IndexOf("[Message] ");
+		return at < 0 ? string.Empty : printed.Substring(at + 10).Split('\n')[0].TrimEnd();
+	}
 
 	public MapCell Cell(int floor, int row, int col) { return Get<MapCell[,,]>("m_map")[floor, row, col]; }
 

@@ -1258,7 +1258,8 @@ public partial class Game : MonoBehaviour
 		if (!m_diving && Floor > 0)
 		{
 			m_diving = true;
-			m_diveStartTurn = m_playerTurns;
+			// the turn that left the surface counts
+			m_diveStartTurn = m_playerTurns - 1;
 			m_diveDepth = 0;
 		}
 		if (!m_diving) return;

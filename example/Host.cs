@@ -1,5 +1,6 @@
 // The host's part: runs the engine stand-in's frames from typed keys and prints what the screen
-// holds: each visible text set since the last frame. No game rule lives here.
+// holds: each visible text that changed, or was cleared and set again, since the last frame.
+// No game rule lives here.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +11,7 @@ using UnityEngine.SceneManagement;
 public class Host
 {
 	const int ViewRadius = 7;
-	readonly Dictionary<UnityEngine.UI.Text, int> m_shown = new Dictionary<UnityEngine.UI.Text, int>();
+	readonly Dictionary<UnityEngine.UI.Text, (int version, string text)> m_shown = new Dictionary<UnityEngine.UI.Text, (int, string)>();
 	string m_view = string.Empty;
 	string m_cursor = string.Empty;
 
@@ -55,9 +56,10 @@ public class Host
 		foreach (var text in Scenes.texts)
 		{
 			var visible = text.gameObject.activeInHierarchy && text.text.Length > 0;
-			int shown;
-			if (visible && (!m_shown.TryGetValue(text, out shown) || shown != text.version)) printed.AppendLine("[" + text.gameObject.name + "] " + text.text);
-			if (visible) m_shown[text] = text.version;
+			// a text that changed, or that was cleared and set again, as a repeated message is
+			(int version, string text) shown;
+			if (visible && (!m_shown.TryGetValue(text, out shown) || shown.text != text.text || text.version - shown.version > 1)) printed.AppendLine("[" + text.gameObject.name + "] " + text.text);
+			if (visible) m_shown[text] = (text.version, text.text);
 			else m_shown.Remove(text);
 		}
 

@@ -81,6 +81,8 @@ public class WorldTests
 			Assert.Equal(new Vector3(16f, 5f, 0f), Scenes.player.transform.position);
 			play.PlaceAt(31, 31, 31);
 			play.Cell(31, 31, 31).tileIdx = Tile.Water;
+			// breathed out, so that air at 16.5 bar cannot seize the diver
+			play.Type("B");
 			Assert.Contains("You bump into something.", play.Type("W"));
 			Assert.Contains("You bump into something.", play.Type("F"));
 			Assert.Equal(new Vector3(31f, 31f, 31f), Scenes.player.transform.position);

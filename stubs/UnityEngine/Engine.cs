@@ -10,17 +10,16 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space, BackQuote, Slash, Period, Comma, Minus, Equals,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		None, Backspace, Tab, Escape, Space, BackQuote, Slash,
 		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		Keypad0, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
 		KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-		UpArrow, DownArrow, RightArrow, LeftArrow, F1, F2, F3, F4,
+		UpArrow, DownArrow, RightArrow, LeftArrow, F1,
 		RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
 		JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3, JoystickButton4,
 		JoystickButton5, JoystickButton6, JoystickButton7, JoystickButton8, JoystickButton9,
 		JoystickButton10, JoystickButton11, JoystickButton12, JoystickButton13, JoystickButton14,
-		JoystickButton15, JoystickButton16, JoystickButton17, JoystickButton18, JoystickButton19,
+		JoystickButton15, JoystickButton16,
 	}
 
 	/// <summary>The host sets the keys held in a frame; each counts as pressed in that frame.</summary>

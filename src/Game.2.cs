@@ -1496,6 +1496,8 @@ public partial class Game : MonoBehaviour
 			inventory[equipped].flags &= ~Item.FlagEquipped;
 			equipped = m_slotToInventoryIdx[slot];
 			if (equipped != 0) inventory[equipped].flags |= Item.FlagEquipped;
+			// the light in hand may be the one taken off
+			m_lightOn = false;
 			for (var s = SlotTanks; s < SlotCancel; ++s)
 			{
 				if (!IsHiddenSlot(s)) continue;

@@ -872,7 +872,7 @@ public partial class Game : MonoBehaviour
 			if (IsSet(flags, PlatonicItem.FlagShowsDirection)) lines.Add("Heading: " + Heading());
 			if (IsSet(flags, PlatonicItem.FlagShowsPressure))
 			{
-				var tank = PickEquipped(equippedTankIdxs, m_tankIdx, 0, p => true);
+				var tank = CurrentTank();
 				lines.Add("Tank: " + (tank == 0 ? "none" : PressureText(inventory[tank].totalGasL / platonicItems[inventory[tank].platonicIdx].internalCapacityL, imperial)));
 			}
 			if (IsSet(flags, PlatonicItem.FlagShowsSafety)) lines.Add("Safe depth: " + Length(SafeDepth(), imperial));
@@ -972,6 +972,14 @@ public partial class Game : MonoBehaviour
 		return at < 0 ? found[0] : found[(at + direction + found.Count) % found.Count];
 	}
 
+	/// <summary>
+	/// The current tank, or the first equipped one when it is no longer equipped.
+	/// </summary>
+	int CurrentTank()
+	{
+		return m_tankIdx = PickEquipped(equippedTankIdxs, m_tankIdx, 0, p => true);
+	}
+
 	void SayPicked(int idx, string kind)
 	{
 		Say(idx == 0 ? "You have no " + kind + "." : "You pick the " + platonicItems[inventory[idx].platonicIdx].name + ".");
@@ -990,8 +998,7 @@ public partial class Game : MonoBehaviour
 			}
 			else
 			{
-				m_tankIdx = PickEquipped(equippedTankIdxs, m_tankIdx, 0, p => true);
-				if (m_regulatorIdx == 0 || m_tankIdx == 0)
+				if (m_regulatorIdx == 0 || CurrentTank() == 0)
 				{
 					Say("You have nothing to breathe.");
 					return;
@@ -1127,8 +1134,10 @@ public partial class Game : MonoBehaviour
 	IEnumerable<ItemForSale> FindItemForSale(Vector3 p)
 	{
 		if (Floor != 0 || At(p).tileIdx < Tile.Tank || At(p).tileIdx > Tile.Accessory || At(p).tileIdx == Tile.Ceiling) yield break;
-		foreach (var item in m_scubaItems) if (item.col == Mathf.RoundToInt(p.x) && item.row == Mathf.RoundToInt(p.y)) yield return item;
-		foreach (var item in m_freedivingItems) if (item.col == Mathf.RoundToInt(p.x) && item.row == Mathf.RoundToInt(p.y)) yield return item;
+		foreach (var store in new [] { m_scubaItems, m_freedivingItems })
+		{
+			foreach (var item in store) if (item.col == Mathf.RoundToInt(p.x) && item.row == Mathf.RoundToInt(p.y)) yield return item;
+		}
 	}
 
 	void TakeOrSearch()
@@ -1153,8 +1162,7 @@ public partial class Game : MonoBehaviour
 		if (cell.tileIdx >= Tile.GasAir && cell.tileIdx <= Tile.GasOxygen)
 		{
 			var gas = platonicItems[cell.tileIdx - Tile.GasAir + 2];
-			m_tankIdx = PickEquipped(equippedTankIdxs, m_tankIdx, 0, pi => true);
-			if (m_tankIdx == 0) Say("You have no tank to fill.");
+			if (CurrentTank() == 0) Say("You have no tank to fill.");
 			else if (m_money < gas.price) Say(string.Format("{0} costs ${1}.", gas.name, gas.price));
 			else
 			{

@@ -1066,6 +1066,7 @@ public partial class Game : MonoBehaviour
 		if (m_playerState != 0 && ppo2 >= MinPPO2_Bar)
 		{
 			Exchange(lungs, OxygenUseL);
+			FillTank(1, 1);
 		}
 		else
 		{

@@ -68,7 +68,7 @@ public class BodyTests
 	}
 
 	[Fact]
-	public void Lungs_give_oxygen_from_0_16_bar_and_otherwise_the_blood_pays()
+	public void Lungs_give_oxygen_from_0_16_bar_and_refill_the_blood_which_otherwise_pays()
 	{
 		using (var play = Shaft(false))
 		{
@@ -79,9 +79,19 @@ public class BodyTests
 			Assert.Equal(0.8f, blood.oxygenL, 3);
 			Assert.Equal(0.27f, Lungs(play).oxygenL, 3);
 			play.Call("SetGas", Lungs(play), 4f, 0.079f, 0.921f, 0f, 0f, 2);
+			play.Type("Z Z");
+			Assert.Equal(0.7f, blood.oxygenL, 3);
+			Assert.Equal(2.1f, blood.carbonDioxideL, 3);
+			play.Call("SetGas", Lungs(play), 4f, 0.08f, 0.92f, 0f, 0f, 2);
 			play.Type("Z");
-			Assert.Equal(0.75f, blood.oxygenL, 3);
-			Assert.Equal(2.05f, blood.carbonDioxideL, 3);
+			Assert.Equal(0.8f, blood.oxygenL, 3);
+			Assert.Equal(2f, blood.carbonDioxideL, 3);
+		}
+		using (var play = Shaft())
+		{
+			// breathing out and in from a full tank at 50 m
+			for (var i = 0; i < 20; ++i) play.Type("B B");
+			Assert.Same(play.Get<State[]>("m_states")[State.Game], play.Get<State>("m_currentState"));
 		}
 	}
 

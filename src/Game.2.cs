@@ -492,6 +492,13 @@ public partial class Game : MonoBehaviour
 			}
 			var relic = walk[m_mapPcg.Range32(0, walk.Count)];
 			m_map[f, relic / MapSize, relic % MapSize].tileIdx = Tile.RelicBone + m_mapPcg.Range32(0, 5);
+			foreach (var body in m_bodies)
+			{
+				if (!body.isPresent || body.floor != f) continue;
+				var cell = walk[m_mapPcg.Range32(0, walk.Count)];
+				body.row = cell / MapSize;
+				body.col = cell % MapSize;
+			}
 		}
 		m_map[MapSize - 1, row, col].tileIdx = Tile.RelicAmulet;
 

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -181,17 +183,20 @@ public class BodyTests
 	{
 		using (var play = Shaft(false))
 		{
-			play.PlaceAt(5, 16, 16);
+			// on the edge of floor 5, where no cave goes
+			play.PlaceAt(5, 0, 0);
 			play.Call("SetGas", Lungs(play), 4f, 0f, 1f, 0f, 0f, 2);
 			for (var i = 0; i < 20; ++i) play.Type("Z");
 			Assert.Same(play.Get<State[]>("m_states")[State.GameOver], play.Get<State>("m_currentState"));
 
-			// a new game: the body lies at its cell
+			// a new game: the body lies in floor 5's cave, reached from the pool
 			play.Type("Space");
 			Assert.Same(play.Get<State[]>("m_states")[State.Loader], play.Get<State>("m_currentState"));
 			play.Type("Z Space");
-			Assert.Equal(Tile.Body, play.Cell(5, 16, 16).tileIdx);
-			play.PlaceAt(5, 16, 16);
+			var body = play.Get<Body[]>("m_bodies")[0];
+			Assert.Equal(Tile.Body, play.Cell(5, body.row, body.col).tileIdx);
+			Assert.True(Reachable(play, 5, body.row, body.col));
+			play.PlaceAt(5, body.row, body.col);
 			Assert.Contains("You carry the body.", play.Type("Space"));
 			play.PlaceAt(0, 19, 24);
 			var printed = play.Type("Space");
@@ -199,8 +204,24 @@ public class BodyTests
 
 			play.Restart();
 			Assert.Equal(Tile.Grave, play.Cell(0, 29, 2).tileIdx);
-			Assert.NotEqual(Tile.Body, play.Cell(5, 16, 16).tileIdx);
+			Assert.DoesNotContain(Tile.Body, play.Get<MapCell[,,]>("m_map").Cast<MapCell>().Select(c => c.tileIdx));
 		}
+	}
+
+	/// <summary>Whether the diver can swim from the pool to the cell.</summary>
+	static bool Reachable(Play play, int floor, int row, int col)
+	{
+		var seen = new HashSet<(int, int, int)>();
+		var next = new Queue<(int f, int r, int c)>();
+		next.Enqueue((1, 16, 16));
+		while (next.Count > 0)
+		{
+			var (f, r, c) = next.Dequeue();
+			if (f < 1 || r < 0 || c < 0 || f > 31 || r > 31 || c > 31 || !seen.Add((f, r, c)) || !(bool) play.Call("Has", play.Cell(f, r, c), TileFlags.CanMove)) continue;
+			if ((f, r, c) == (floor, row, col)) return true;
+			foreach (var (df, dr, dc) in new[] { (1, 0, 0), (-1, 0, 0), (0, 1, 0), (0, -1, 0), (0, 0, 1), (0, 0, -1) }) next.Enqueue((f + df, r + dr, c + dc));
+		}
+		return false;
 	}
 
 	[Fact]

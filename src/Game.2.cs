@@ -1134,7 +1134,7 @@ public partial class Game : MonoBehaviour
 
 	float SafeDepth()
 	{
-		return Mathf.Max(0f, (ToleratedPressure() - 1f) * 10f);
+		return Mathf.Max(0f, Mathf.Ceil((ToleratedPressure() - 1f) * 10f));
 	}
 
 	// ---- taking, buying and talking ----

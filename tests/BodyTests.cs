@@ -150,7 +150,7 @@ public class BodyTests
 	}
 
 	[Fact]
-	public void A_long_deep_dive_on_air_and_a_direct_ascent_give_decompression_sickness()
+	public void A_long_deep_dive_on_air_and_a_direct_ascent_give_decompression_sickness_and_the_safe_depth_reads_0_only_at_the_surface()
 	{
 		using (var play = Shaft())
 		{
@@ -175,6 +175,13 @@ public class BodyTests
 			for (var i = 0; i < 10; ++i) play.Type("Z");
 			Assert.True((float) play.Call("SafeDepth") < deep);
 			Assert.Same(play.Get<State[]>("m_states")[State.Game], play.Get<State>("m_currentState"));
+		}
+		using (var play = Shaft())
+		{
+			// tissues that tolerate a little more than the surface keep the gauge at a whole metre above 0
+			var tissue = play.Get<Tissue[,]>("m_tissueTable")[Tissue.Nitrogen, 0];
+			play.Get<float[]>("m_tissueNitrogen")[0] = 1.03f / tissue.b + tissue.a;
+			Assert.Equal(1f, (float) play.Call("SafeDepth"));
 		}
 	}
 

@@ -81,6 +81,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public static float Ceil(float f) { return (float) Math.Ceiling(f); }
 		public static int FloorToInt(float f) { return (int) Math.Floor(f); }
 		public static int RoundToInt(float f) { return (int) Math.Round(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }

@@ -32,6 +32,8 @@ public class Host
 	public string Type(string frames)
 	{
 		var printed = new StringBuilder();
+		// every key name is read before the first frame runs, so a line with an unknown one runs none
+		foreach (var key in frames.Split(' ', '+')) if (key.Length > 0) Enum.Parse<KeyCode>(key.Trim(), true);
 		foreach (var frame in frames.Split(' ', StringSplitOptions.RemoveEmptyEntries)) printed.Append(Frame(frame));
 		return printed.ToString();
 	}

@@ -611,7 +611,7 @@ public partial class Game : MonoBehaviour
 			if (m_playerState == 2 && m_fxPcg.Range32(4) == 0) m_pTrans.rotation = m_pTrans.rotation * Quaternion.Euler(0f, 0f, m_fxPcg.Range32(2) == 0 ? 90f : -90f);
 			var p = m_pTrans.position;
 			MoveTo(Pressed(ActionId.Forward) ? p + Forward : Pressed(ActionId.Backward) ? p - Forward : Pressed(ActionId.Ascend) ? p - new Vector3(0f, 0f, 1f) : p + new Vector3(0f, 0f, 1f));
-			EndTurn();
+			if (InState(State.Game)) EndTurn();
 		}
 		else if (Pressed(ActionId.YawLeft | ActionId.YawRight | ActionId.PitchUp | ActionId.PitchDown | ActionId.RollLeft | ActionId.RollRight))
 		{
@@ -1182,10 +1182,11 @@ public partial class Game : MonoBehaviour
 		}
 		if (cell.tileIdx >= Tile.RelicBone && cell.tileIdx <= Tile.RelicAmulet)
 		{
-			if (cell.tileIdx == Tile.RelicAmulet) m_hasAmulet = true;
+			var amulet = cell.tileIdx == Tile.RelicAmulet;
+			if (amulet) m_hasAmulet = true;
 			else m_relicWorth += (int) (20 * Floor * FloorMetres);
 			cell.tileIdx = Tile.Water;
-			Say(m_hasAmulet ? "You take the amulet!" : "You take the relic.");
+			Say(amulet ? "You take the amulet!" : "You take the relic.");
 			return;
 		}
 		if (cell.tileIdx == Tile.Body && m_carriedBody < 0)

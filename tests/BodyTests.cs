@@ -139,6 +139,15 @@ public class BodyTests
 			play.Type("B");
 			Assert.Contains("[Cause] Your lungs burst.", play.Type("R"));
 		}
+		using (var play = Shaft())
+		{
+			// the burst ends the turn: a breath too thin for the blood does not kill a second time
+			play.Call("SetGas", Lungs(play), 40f, 0.01f, 0f, 0f, 0f, 2);
+			play.Set("m_playerState", 1);
+			play.Get<Item[]>("inventory")[1].oxygenL = 0.01f;
+			Assert.Contains("[Cause] Your lungs burst.", play.Type("R"));
+			Assert.Single(play.Get<Body[]>("m_bodies"), b => b.isPresent);
+		}
 		using (var play = Shaft(false))
 		{
 			// a breath from the surface comes back up whole
@@ -240,6 +249,9 @@ public class BodyTests
 			play.PlaceAt(5, 16, 16);
 			play.Cell(5, 16, 16).tileIdx = Tile.RelicAmulet;
 			Assert.Contains("You take the amulet!", play.Type("Space"));
+			play.PlaceAt(4, 16, 16);
+			play.Cell(4, 16, 16).tileIdx = Tile.RelicBone;
+			Assert.Contains("You take the relic.", play.Type("Space"));
 			play.PlaceAt(0, 19, 8);
 			var printed = play.Type("Space");
 			Assert.Contains("[Credits] You bring the amulet home.", printed);

@@ -12,6 +12,9 @@ public class StartTests
 			Assert.Contains("[Title] Cave diving.", play.printed);
 			Assert.Same(play.Get<State[]>("m_states")[State.Title], play.Get<State>("m_currentState"));
 			Assert.Equal(Tile.NpcScuba, play.Cell(0, 7, 8).tileIdx);
+			// a line with an unknown key runs none of its frames
+			Assert.Throws<System.ArgumentException>(() => play.Type("Space Nokey"));
+			Assert.Same(play.Get<State[]>("m_states")[State.Title], play.Get<State>("m_currentState"));
 
 			play.Type("Space");
 			// Shift + W is PitchDown (mask 1), not Forward (mask 0)

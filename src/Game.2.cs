@@ -504,7 +504,8 @@ public partial class Game : MonoBehaviour
 
 		foreach (var body in m_bodies)
 		{
-			if (body.isPresent) m_map[body.floor, body.row, body.col].tileIdx = Tile.Body;
+			// a body never covers the amulet, which the dive is for
+			if (body.isPresent && m_map[body.floor, body.row, body.col].tileIdx != Tile.RelicAmulet) m_map[body.floor, body.row, body.col].tileIdx = Tile.Body;
 		}
 		m_numNextSilt = 0;
 	}

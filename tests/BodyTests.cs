@@ -221,6 +221,14 @@ public class BodyTests
 			play.Restart();
 			Assert.Equal(Tile.Grave, play.Cell(0, 29, 2).tileIdx);
 			Assert.DoesNotContain(Tile.Body, play.Get<MapCell[,,]>("m_map").Cast<MapCell>().Select(c => c.tileIdx));
+
+			// bodies on floor 31 never cover its amulet
+			foreach (var b in play.Get<Body[]>("m_bodies")) { b.isPresent = true; b.floor = 31; }
+			for (var i = 0; i < 20; ++i)
+			{
+				play.Call("GenerateMap");
+				Assert.Contains(Tile.RelicAmulet, play.Get<MapCell[,,]>("m_map").Cast<MapCell>().Select(c => c.tileIdx));
+			}
 		}
 	}
 

@@ -32,8 +32,9 @@ public class Host
 	public string Type(string frames)
 	{
 		var printed = new StringBuilder();
-		// every key name is read before the first frame runs, so a line with an unknown one runs none
-		foreach (var key in frames.Split(' ', '+')) if (key.Length > 0) Enum.Parse<KeyCode>(key.Trim(), true);
+		// every key name is read before the first frame runs, so a line with an unknown one runs none; a
+		// number is no key name, though Enum.Parse would take it for the key of that value
+		foreach (var key in frames.Split(' ', '+')) if (key.Length > 0 && !Enum.GetNames<KeyCode>().Contains(key.Trim(), StringComparer.OrdinalIgnoreCase)) throw new ArgumentException(key.Trim());
 		foreach (var frame in frames.Split(' ', StringSplitOptions.RemoveEmptyEntries)) printed.Append(Frame(frame));
 		return printed.ToString();
 	}

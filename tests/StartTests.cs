@@ -14,6 +14,7 @@ public class StartTests
 			Assert.Equal(Tile.NpcScuba, play.Cell(0, 7, 8).tileIdx);
 			// a line with an unknown key runs none of its frames
 			Assert.Throws<System.ArgumentException>(() => play.Type("Space Nokey"));
+			Assert.Throws<System.ArgumentException>(() => play.Type("4"));
 			Assert.Same(play.Get<State[]>("m_states")[State.Title], play.Get<State>("m_currentState"));
 
 			play.Type("Space");

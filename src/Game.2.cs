@@ -505,7 +505,8 @@ public partial class Game : MonoBehaviour
 		foreach (var body in m_bodies)
 		{
 			// a body never covers the amulet, which the dive is for
-			if (body.isPresent && m_map[body.floor, body.row, body.col].tileIdx != Tile.RelicAmulet) m_map[body.floor, body.row, body.col].tileIdx = Tile.Body;
+			var cell = m_map[body.floor, body.row, body.col];
+			if (body.isPresent && cell.tileIdx != Tile.RelicAmulet) cell.tileIdx = Tile.Body;
 		}
 		m_numNextSilt = 0;
 	}

@@ -32,7 +32,7 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-	/// <summary>The namespace that Game.2.cs imports; nothing in it is called.</summary>
+	/// <summary>The namespace that Game.Play.cs imports; nothing in it is called.</summary>
 	public class EventSystem : Behaviour
 	{
 	}

@@ -23,11 +23,11 @@ public partial class Game : MonoBehaviour
 	const string PrefAmbientVolume = "AmbientVolume";
 
 	// Position of ShowGameMenu in m_qwertyMap, the key that leaves the options.
-	const int FeedbackExhaling = 23;
+	const int ReturnKeyIdx = 23;
 	// The Metric Bottom Timer's flags: depth, time and sold by the scuba store.
-	const int FeedbackPresent = PlatonicItem.FlagShowsDepth | PlatonicItem.FlagShowsTime | PlatonicItem.FlagScubaSold;
+	const int MetricBottomTimerFlags = PlatonicItem.FlagShowsDepth | PlatonicItem.FlagShowsTime | PlatonicItem.FlagScubaSold;
 	// Air's share of oxygen.
-	const float OxygenLung_Bar = 0.21f;
+	const float AirOxygen = 0.21f;
 	const int SleepPrice = 50;
 	const float ExhaledScale = 0.9f;
 	const float InhaledScale = 1.1f;

@@ -153,9 +153,9 @@ public partial class Game : MonoBehaviour
         m_keyboardMap = m_keyboardMaps[m_keyboardIdx];
         m_joystickMap = m_ps3Map;
 
-        // The prompt shows whichever key sits at position FeedbackExhaling in the active keyboard
+        // The prompt shows whichever key sits at position ReturnKeyIdx in the active keyboard
         // map. Reordering entries in m_qwertyMap changes which key this text names.
-        optionsReturnText.text = string.Format("Press {0} to return.", m_keyboardMap[FeedbackExhaling].code);
+        optionsReturnText.text = string.Format("Press {0} to return.", m_keyboardMap[ReturnKeyIdx].code);
 
         // Tiles reference colours by position in this array, so reordering entries recolours the
         // tiles.
@@ -373,7 +373,7 @@ public partial class Game : MonoBehaviour
 
             // breathable
             PlatonicItem.NewGas(itemId++, "Dissolved Blood Gas", "Gas dissolved in your blood", 0, 2/(2+5f), 0.0f, 0.0f, 0.7143f, 1),
-            PlatonicItem.NewGas(itemId++, "Compressed Air", "The most common diving gas, about 21% oxygen and 79% nitrogen. Safe to 60m/190\'.", 5, OxygenLung_Bar, 0.79f, 0f, 0f, 0),
+            PlatonicItem.NewGas(itemId++, "Compressed Air", "The most common diving gas, about 21% oxygen and 79% nitrogen. Safe to 60m/190\'.", 5, AirOxygen, 0.79f, 0f, 0f, 0),
             PlatonicItem.NewGas(itemId++, "Nitrox32", "32% oxygen, 68% nitrogen. Safe to 30m/100\'.", 20, 0.32f, 0.68f, 0f, 0f, 0),
             PlatonicItem.NewGas(itemId++, "Trimix 10/70/20", "10% oxygen, 70% helium, 20% nitrogen. Safe below 6m/20\'.", SleepPrice, 0.10f, 0.20f, 0.70f, 0f, 0),
             PlatonicItem.NewGas(itemId++, "Oxygen", "Pure oxygen meant for rebreathers and decompression.", 20, 1.0f, 0f, 0f, 0f, 0),
@@ -419,7 +419,7 @@ public partial class Game : MonoBehaviour
             PlatonicItem.NewAccessory(itemId++, "I. Dive Computer", "Reports depth, time, and safe decompression depth. Imperial.", 1000, 8754),
             PlatonicItem.NewAccessory(itemId++, "M. SPG Console", "Reports depth and tank pressure. Metric.", 500, 146),
             PlatonicItem.NewAccessory(itemId++, "I. SPG Console", "Reports depth and tank pressure. Imperial.", 500, 658),
-            PlatonicItem.NewAccessory(itemId++, "M. Bottom Timer", "Reports depth and dive time. Metric.", 500, FeedbackPresent),
+            PlatonicItem.NewAccessory(itemId++, "M. Bottom Timer", "Reports depth and dive time. Metric.", 500, MetricBottomTimerFlags),
             PlatonicItem.NewAccessory(itemId++, "I. Bottom Timer", "Reports depth and dive time. Imperial.", 500, 566),
             PlatonicItem.NewAccessory(itemId++, "M. Gas Computer", "Estimates oxygen partial pressure, safe depth, and shows current tank pressure. Metric.", 1500, 24576+134),
             PlatonicItem.NewAccessory(itemId++, "I. Gas Computer", "Estimates oxygen partial pressure, safe depth, and shows current tank pressure. Imperial.", 1500, 25088+134),

@@ -84,33 +84,32 @@ public class PlatonicItem
     /// </summary>
     public static PlatonicItem NewGas(int platonicIdx, string name, string description, int price, float pOxygen, float pNitrogen, float pHelium, float pCarbonDioxide, int flagMask)
     {
-        PlatonicItem theBerries = new PlatonicItem(platonicIdx, name, description, price, TypeGas, flagMask);
-        theBerries.oxygenPercent = pOxygen;
-        theBerries.nitrogenPercent = pNitrogen;
-        theBerries.heliumPercent = pHelium;
-        theBerries.carbonDioxidePercent = pCarbonDioxide;
-        return theBerries;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeGas, flagMask);
+        item.oxygenPercent = pOxygen;
+        item.nitrogenPercent = pNitrogen;
+        item.heliumPercent = pHelium;
+        item.carbonDioxidePercent = pCarbonDioxide;
+        return item;
     }
 
     public static PlatonicItem NewAccessory(int platonicIdx, string name, string description, int price, int flagMask)
     {
-        PlatonicItem theCrackers = new PlatonicItem(platonicIdx, name, description, price, TypeAccessory, flagMask);
-        return theCrackers;
+        return new PlatonicItem(platonicIdx, name, description, price, TypeAccessory, flagMask);
     }
 
     public static PlatonicItem NewHarness(int platonicIdx, string name, string description, int price, int maxAccessories, int flagMask)
     {
-        PlatonicItem theBagels = new PlatonicItem(platonicIdx, name, description, price, TypeHarness, flagMask);
-        theBagels.maxAccessories = maxAccessories;
-        return theBagels;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeHarness, flagMask);
+        item.maxAccessories = maxAccessories;
+        return item;
     }
 
     public static PlatonicItem NewRegulator(int platonicIdx, string name, string description, int price, int maxTanks, float gasUsage, int flagMask)
     {
-        PlatonicItem theMuffins = new PlatonicItem(platonicIdx, name, description, price, TypeRegulator, flagMask);
-        theMuffins.maxTanks = maxTanks;
-        theMuffins.gasUsage = gasUsage;
-        return theMuffins;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeRegulator, flagMask);
+        item.maxTanks = maxTanks;
+        item.gasUsage = gasUsage;
+        return item;
     }
 
     /// <summary>
@@ -118,10 +117,10 @@ public class PlatonicItem
     /// </summary>
     public static PlatonicItem NewTank(int platonicIdx, string name, string description, int price, float internalCapacityL, float gasCapacityL, int flagMask)
     {
-        PlatonicItem theRemBuns = new PlatonicItem(platonicIdx, name, description, price, TypeTank, flagMask);
-        theRemBuns.internalCapacityL = internalCapacityL;
-        theRemBuns.gasCapacityL = gasCapacityL;
-        return theRemBuns;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeTank, flagMask);
+        item.internalCapacityL = internalCapacityL;
+        item.gasCapacityL = gasCapacityL;
+        return item;
     }
 
     /// <summary>
@@ -129,11 +128,11 @@ public class PlatonicItem
     /// </summary>
     public static PlatonicItem NewLight(int platonicIdx, string name, string description, int price, float arc, float battery, float range, int flagMask)
     {
-        PlatonicItem wafflesIron = new PlatonicItem(platonicIdx, name, description, price, PlatonicItem.TypeAccessory, flagMask);
-        wafflesIron.lightArc = arc;
-        wafflesIron.lightBattery = battery;
-        wafflesIron.lightRange = range;
-        return wafflesIron;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeAccessory, flagMask);
+        item.lightArc = arc;
+        item.lightBattery = battery;
+        item.lightRange = range;
+        return item;
     }
 
     /// <summary>
@@ -141,8 +140,8 @@ public class PlatonicItem
     /// </summary>
     public static PlatonicItem NewLineReel(int platonicIdx, string name, string description, int price, int lineLengthTiles, int flagMask)
     {
-        PlatonicItem crumpets = new PlatonicItem(platonicIdx, name, description, price, PlatonicItem.TypeAccessory, flagMask);
-        crumpets.lineLengthTiles = lineLengthTiles;
-        return crumpets;
+        PlatonicItem item = new PlatonicItem(platonicIdx, name, description, price, TypeAccessory, flagMask);
+        item.lineLengthTiles = lineLengthTiles;
+        return item;
     }
 }

@@ -236,12 +236,12 @@ public partial class Game : MonoBehaviour
 
         // 32 × 32 × 32 = 32,768 cells. Every cell starts as tile 0, the empty tile, with zero
         // data, before any level is generated.
-        m_map = new MapCell[32, 32, 32];
-        for (var x = 0; x < 32; ++x)
+        m_map = new MapCell[MapSize, MapSize, MapSize];
+        for (var x = 0; x < MapSize; ++x)
         {
-            for (var y = 0; y < 32; ++y)
+            for (var y = 0; y < MapSize; ++y)
             {
-                for (var z = 0; z < 32; ++z)
+                for (var z = 0; z < MapSize; ++z)
                 {
                     m_map[x, y, z] = new MapCell(0, 0);
                 }
@@ -252,17 +252,17 @@ public partial class Game : MonoBehaviour
         var pos = new Vector3();
         // One sprite renderer is made per map cell, 32,768 in all. They are created inactive and
         // parented under the "Map" object.
-        m_mapRenderers = new SpriteRenderer[32, 32, 32];
-        for (var x = 0; x < 32; ++x)
+        m_mapRenderers = new SpriteRenderer[MapSize, MapSize, MapSize];
+        for (var x = 0; x < MapSize; ++x)
         {
             // Axes are swapped on placement: array x becomes world z and array z becomes world x.
             // Lookups into m_mapRenderers must use the same [x, y, z] order as m_map, not world
             // order.
             pos.z = x;
-            for (var y = 0; y < 32; ++y)
+            for (var y = 0; y < MapSize; ++y)
             {
                 pos.y = y;
-                for (var z = 0; z < 32; ++z)
+                for (var z = 0; z < MapSize; ++z)
                 {
                     pos.x = z;
                     var mc = (GameObject) Instantiate(tilePrefab, pos, Quaternion.identity);
@@ -280,9 +280,9 @@ public partial class Game : MonoBehaviour
         var layer = LayerMask.NameToLayer("Lit Terrain");
         for (var x = 0; x < 2; ++x)
         {
-            for (var y = 0; y < 32; ++y)
+            for (var y = 0; y < MapSize; ++y)
             {
-                for (var z = 0; z < 32; ++z)
+                for (var z = 0; z < MapSize; ++z)
                 {
                     m_mapRenderers[x, y, z].gameObject.layer = layer;
                 }
@@ -440,7 +440,7 @@ public partial class Game : MonoBehaviour
         for (var i = 0; i < platonicItems.Length; ++i)
         {
             // Masking and shifting turns the bit into exactly 0 or 1, so the sum is a count.
-            scubaCount += (platonicItems[i].flagMask & 2) >> 1;
+            scubaCount += (platonicItems[i].flagMask & PlatonicItem.FlagScubaSold) >> 1;
         }
 
         // The list is built in two passes, count first and then fill. This sizes the array
@@ -448,7 +448,7 @@ public partial class Game : MonoBehaviour
         m_scubaItemsSold = new int[scubaCount];
         for (var i = 0; i < platonicItems.Length; ++i)
         {
-            if (IsSet(platonicItems[i].flagMask, 2)) m_scubaItemsSold[scubaBoughtIdx++] = i;
+            if (IsSet(platonicItems[i].flagMask, PlatonicItem.FlagScubaSold)) m_scubaItemsSold[scubaBoughtIdx++] = i;
         }
 
         var freedivingCount = 0;
@@ -457,14 +457,14 @@ public partial class Game : MonoBehaviour
         {
             // The same count is done for flag value 4. For example, 4100 = 4096 + 4 counts as a
             // freediving item.
-            freedivingCount += (platonicItems[i].flagMask & 4) >> 2;
+            freedivingCount += (platonicItems[i].flagMask & PlatonicItem.FlagFreedivingSold) >> 2;
         }
 
         // This is filled in catalogue order, so the stored values are indices into platonicItems.
         m_freedivingItemsSold = new int[freedivingCount];
         for (var i = 0; i < platonicItems.Length; ++i)
         {
-            if (IsSet(platonicItems[i].flagMask, 4)) m_freedivingItemsSold[freedivingBoughtIdx++] = i;
+            if (IsSet(platonicItems[i].flagMask, PlatonicItem.FlagFreedivingSold)) m_freedivingItemsSold[freedivingBoughtIdx++] = i;
         }
 
         // initial variable sets
@@ -530,7 +530,7 @@ public partial class Game : MonoBehaviour
             new State(OptionsUpdate, NopUpdate, OptionsOnEnter, OptionsOnExit, true),
         };
         // Start in the loader state. Its exit handler runs before any other state's enter handler.
-        m_currentState = m_states[0];
+        m_currentState = m_states[State.Loader];
 
         gameWonCredits.text = gameWonCreditsSource.text;
         // Three colours for gas readouts, ordered red, yellow, green.
@@ -555,13 +555,13 @@ public partial class Game : MonoBehaviour
         m_equipmentNavigation[1] = equipmentRegulator.GetComponent<RectTransform>();
         for (var i = 0; i < equipmentTanks.Length; ++i)
         {
-            m_equipmentNavigation[2+i] = equipmentTanks[i].GetComponent<RectTransform>();
+            m_equipmentNavigation[SlotTanks+i] = equipmentTanks[i].GetComponent<RectTransform>();
         }
         for (var i = 0; i < equipmentAccessories.Length; ++i)
         {
-            m_equipmentNavigation[10+i] = equipmentAccessories[i].GetComponent<RectTransform>();
+            m_equipmentNavigation[SlotAccessories+i] = equipmentAccessories[i].GetComponent<RectTransform>();
         }
-        m_equipmentNavigation[18] = equipmentCancel.GetComponent<RectTransform>();
+        m_equipmentNavigation[SlotCancel] = equipmentCancel.GetComponent<RectTransform>();
 
         // Slots 0–15 are the selection grid and 16 is cancel. The 16 slots match the length of
         // m_slotToInventoryIdx.

@@ -737,7 +737,7 @@ public partial class Game : MonoBehaviour
 					sr.gameObject.SetActive(v >= 0);
 					if (v < 0) continue;
 					sr.sprite = m_sprites[tile.spriteIdxs[v]];
-					sr.color = tile.tintIdxs[v];
+					sr.color = tile.tints[v];
 				}
 			}
 		}

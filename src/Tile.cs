@@ -62,7 +62,7 @@ public class Tile
     public const int NpcThug            = 40;
 
 	/// <summary>
-	/// View slots index spriteIdxs and tintIdxs, and ViewLength sizes both arrays.
+	/// View slots index spriteIdxs and tints, and ViewLength sizes both arrays.
 	/// </summary>
 	public const int ViewBelow			= 0;
     public const int ViewCoplanar       = 1;
@@ -87,7 +87,7 @@ public class Tile
     /// <summary>
     /// One Color per view slot, indexed like spriteIdxs.
     /// </summary>
-    public UnityEngine.Color[] tintIdxs;
+    public UnityEngine.Color[] tints;
 
     
     /// <summary>
@@ -108,13 +108,13 @@ public class Tile
         spriteIdxs[ViewDistantCoplanar] = distantCoplanarSpriteIdx;
         spriteIdxs[ViewDistantAbove] = distantAboveSpriteIdx;
 
-        tintIdxs = new UnityEngine.Color[ViewLength];
+        tints = new UnityEngine.Color[ViewLength];
 
-        tintIdxs[ViewBelow] = belowTint;
-        tintIdxs[ViewCoplanar] = coplanarTint;
-        tintIdxs[ViewAbove] = aboveTint;
-        tintIdxs[ViewDistantBelow] = distantBelowTint;
-        tintIdxs[ViewDistantCoplanar] = distantCoplanarTint;
-        tintIdxs[ViewDistantAbove] = distantAboveTint;
+        tints[ViewBelow] = belowTint;
+        tints[ViewCoplanar] = coplanarTint;
+        tints[ViewAbove] = aboveTint;
+        tints[ViewDistantBelow] = distantBelowTint;
+        tints[ViewDistantCoplanar] = distantCoplanarTint;
+        tints[ViewDistantAbove] = distantAboveTint;
     }
 }
